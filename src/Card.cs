@@ -35,10 +35,7 @@ namespace DALDENOR
             List<string> commands = new List<string>();
             for (int i = 0; datas != null && i < datas.Count; i++)
                 commands.Add("INSERT INTO Cards VALUES ('" + Base64Encode(datas[i]) + "')");
-            // The result of ExecuteNoneQuery is ignored, so this method returns true even when the
-            // inserts fail.
-            ExecuteNoneQuery(Destination, commands);
-            return true;
+            return ExecuteNoneQuery(Destination, commands);
         }
 
         /// <summary>
@@ -54,8 +51,7 @@ namespace DALDENOR
             // still opens and closes.
             for (int i = 0; Cards != null && i < Cards.Count; i++)
                 commands.Add("INSERT INTO Cards VALUES ('" + Base64Encode(Cards[i]) + "')");
-            ExecuteNoneQuery(Destination, commands);
-            return true;
+            return ExecuteNoneQuery(Destination, commands);
         }
 
         /// <summary>
