@@ -254,13 +254,11 @@ namespace DALDENOR
         /// <param name="IsOpen"></param>
         internal void SetStatus(bool IsOpen)
         {
-            // Events fire before isOpen is updated, so handlers reading IsOpen still see the
-            // previous state.
+            this.isOpen = IsOpen;
             if (IsOpen && DoorOpened != null)
                 DoorOpened(this);
             else if (!IsOpen && DoorClosed != null)
                 DoorClosed(this);
-            this.isOpen = IsOpen;
         }
 
         /// <summary>

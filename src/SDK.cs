@@ -567,6 +567,7 @@ namespace DALDENOR
                             this.Reader.Enabled = true;
                             this.Reader.SetEnabled();
                         };
+                        timer.Enabled = true;
                     }
 
                     this.Connected = true;
