@@ -145,7 +145,7 @@ namespace AccessControl.Tests
             int From = Link.Mark();
             Link.Device.Answering = false;
             Link.Wait(From, "disconnected");
-            Assert.Equal(2, File.ReadAllLines(Link.DevLog).Length);
+            Link.Until(delegate() { return File.ReadAllLines(Link.DevLog).Length == 2; });
             Link.Device.Answering = true;
             Link.Wait(From, "connected");
             Assert.True(Link.SDK.Connected);
