@@ -148,7 +148,7 @@ namespace AccessControl.Tests
             Link.Until(delegate() { return File.ReadAllLines(Link.DevLog).Length == 2; });
             Link.Device.Answering = true;
             Link.Wait(From, "connected");
-            Assert.True(Link.SDK.Connected);
+            Link.Until(delegate() { return Link.SDK.Connected; });
         }
     }
 }
