@@ -29,9 +29,11 @@ namespace DALDENOR
                 return true;
             }
 
-            // GetList returns null for an empty or unreadable source, and the loop condition turns
-            // that into zero inserts.
+            // GetList returns null for an empty or unreadable source; an empty one gives zero
+            // inserts, and one that cannot be read fails the copy.
             List<string> datas = GetList(Source);
+            if (datas == null && ExecuteQuery(Source, "SELECT * FROM Cards") == null)
+                return false;
             List<string> commands = new List<string>();
             for (int i = 0; datas != null && i < datas.Count; i++)
                 commands.Add("INSERT INTO Cards VALUES ('" + Base64Encode(datas[i]) + "')");
