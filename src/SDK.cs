@@ -224,7 +224,8 @@ namespace DALDENOR
                     // session.
                     Disconnect();
                     SerialPort.Open();
-                    WaitingCommands.Clear();
+                    lock (WaitingCommands)
+                        WaitingCommands.Clear();
                 }
                 return null;
             }
@@ -302,10 +303,14 @@ namespace DALDENOR
         public void Add(Command Command)
         {
             // Each command gets a unique ID that is used to match its reply; ID "000" is kept for
-            // messages the device sends on its own.
-            IdentitySeed++;
-            Command.Add(new Parameter("ID", IdentitySeed.ToString()));
-            WaitingCommands.Add(Command);
+            // messages the device sends on its own. Callers, the timers and the serial port's
+            // thread all add, so the seed and the list change under the list's lock.
+            lock (WaitingCommands)
+            {
+                IdentitySeed++;
+                Command.Add(new Parameter("ID", IdentitySeed.ToString()));
+                WaitingCommands.Add(Command);
+            }
         }
 
         /// <summary>
@@ -435,16 +440,20 @@ namespace DALDENOR
                 }
                 else
                 {
-                    // A reply is matched to the command waiting for it by ID; setting Result is
-                    // expected to raise that command's Received event, and the command is removed
-                    // from the list.
-                    for (int i = 0; Command != null && i < ExecutedCommands.Count; i++)
-                        if (ExecutedCommands[i].GetValue("ID") == Command.GetValue("ID"))
-                        {
-                            ExecutedCommands[i].Result = Command.GetValue("VALUE");
-                            ExecutedCommands.Remove(ExecutedCommands[i]);
-                            break;
-                        }
+                    // A reply is matched to the command waiting for it by ID, which is taken from
+                    // the list under its lock; setting Result then raises that command's Received
+                    // event outside the lock.
+                    Command Executed = null;
+                    lock (ExecutedCommands)
+                        for (int i = 0; Command != null && i < ExecutedCommands.Count; i++)
+                            if (ExecutedCommands[i].GetValue("ID") == Command.GetValue("ID"))
+                            {
+                                Executed = ExecutedCommands[i];
+                                ExecutedCommands.Remove(ExecutedCommands[i]);
+                                break;
+                            }
+                    if (Executed != null)
+                        Executed.Result = Command.GetValue("VALUE");
                 }
             }
             catch { }
@@ -490,7 +499,14 @@ namespace DALDENOR
             // waiting for its reply or its timeout.
             if (WaitingCommands != null && WaitingCommands.Count > 0 && !Wait)
             {
-                Command Command = WaitingCommands[0];
+                // The head is taken under the list's lock, since Connect may have cleared it.
+                Command Command = null;
+                lock (WaitingCommands)
+                    if (WaitingCommands.Count > 0)
+                    {
+                        Command = WaitingCommands[0];
+                        WaitingCommands.RemoveAt(0);
+                    }
                 if (Command != null)
                 {
                     Command.Executed += delegate(object S)
@@ -504,11 +520,13 @@ namespace DALDENOR
                     Command.TimeOuted += delegate(object S)
                     {
                         Wait = false;
+                        lock (ExecutedCommands)
+                            ExecutedCommands.Remove(Command);
                     };
                     // The command goes into ExecutedCommands before it is sent, so a fast reply
                     // can still find its entry.
-                    ExecutedCommands.Add(Command);
-                    WaitingCommands.RemoveAt(0);
+                    lock (ExecutedCommands)
+                        ExecutedCommands.Add(Command);
                     if (Command.Execute(this.SerialPort) == null)
                         if (DataSent != null)
                             this.DataSent(this, Command.ToString());

@@ -2,6 +2,7 @@ using DALDENOR;
 using DALDENOR.Data;
 using DALDENOR.Font;
 using System.IO.Ports;
+using System.Linq;
 using System.Threading;
 using Xunit;
 
@@ -33,6 +34,30 @@ namespace AccessControl.Tests
             Assert.Equal("063306270644064600200031", TextGenerator.ConvertToString("سالن 1"));
             Assert.Equal("1405/09/22", new Date(1405, 9, 22).ToString());
             Assert.Equal("یکشنبه 22 آذر 1405", new Date(1405, 9, 22).ToLongString());
+        }
+
+        [Fact]
+        public void CommandsAddedFromManyThreadsGetDistinctIds()
+        {
+            SDK SDK = new SDK("/dev/null", 0, "", "");
+            Command[] Commands = new Command[200000];
+            Thread[] Threads = new Thread[4];
+            for (int t = 0; t < Threads.Length; t++)
+            {
+                int First = t;
+                Threads[t] = new Thread(delegate()
+                {
+                    for (int i = First; i < Commands.Length; i += Threads.Length)
+                    {
+                        Commands[i] = new Command(CommandMode.CMD);
+                        SDK.Add(Commands[i]);
+                    }
+                });
+                Threads[t].Start();
+            }
+            foreach (Thread Thread in Threads)
+                Thread.Join();
+            Assert.Equal(Commands.Length, Commands.Select(delegate(Command C) { return C.GetValue("ID"); }).Distinct().Count());
         }
 
         [Fact]
