@@ -244,8 +244,8 @@ namespace DALDENOR
             try
             {
                 // Discarding can race with incoming bytes, so the loop repeats until both buffers
-                // read empty.
-                while (SerialPort.BytesToRead != 0 || SerialPort.BytesToWrite != 0)
+                // read empty; a port whose device is gone reads -1, and the loop stops.
+                while (SerialPort.BytesToRead > 0 || SerialPort.BytesToWrite > 0)
                 {
                     SerialPort.DiscardInBuffer();
                     SerialPort.DiscardOutBuffer();

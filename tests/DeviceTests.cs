@@ -2,6 +2,7 @@ using DALDENOR;
 using DALDENOR.Data;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace AccessControl.Tests
@@ -149,6 +150,19 @@ namespace AccessControl.Tests
             Link.Device.Answering = true;
             Link.Wait(From, "connected");
             Link.Until(delegate() { return Link.SDK.Connected; });
+        }
+
+        [Fact]
+        public void DisconnectsFromAnUnpluggedPort()
+        {
+            string Port = Path.Combine(Directory.CreateTempSubdirectory().FullName, "tty");
+            Stubs.Device Device = new Stubs.Device(Port, "1234");
+            SDK SDK = new SDK(Port, 0, "", "");
+            Assert.Null(SDK.Connect());
+            Device.Dispose();
+            Task<System.Exception> Closing = Task.Run(delegate() { return SDK.Disconnect(); });
+            Assert.True(Closing.Wait(5000));
+            Assert.Null(Closing.Result);
         }
     }
 }

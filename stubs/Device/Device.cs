@@ -224,6 +224,7 @@ namespace Stubs
         {
             Port.Close();
             Socat.Kill();
+            Socat.WaitForExit();
         }
 
         public static void Main(string[] args)
