@@ -475,7 +475,10 @@ namespace DALDENOR
                     psi.WindowStyle = ProcessWindowStyle.Hidden;
                     psi.FileName = DevFile;
                     psi.Arguments = "restart " + str;
-                    Process.Start(psi);
+                    // The tool runs on its own; only this program's handle to it is released.
+                    using (Process.Start(psi))
+                    {
+                    }
                 }
             }
             catch { }
