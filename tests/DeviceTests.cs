@@ -153,7 +153,7 @@ namespace AccessControl.Tests
         }
 
         [Fact]
-        public void DisconnectsFromAnUnpluggedPort()
+        public async Task DisconnectsFromAnUnpluggedPort()
         {
             string Port = Path.Combine(Directory.CreateTempSubdirectory().FullName, "tty");
             Stubs.Device Device = new Stubs.Device(Port, "1234");
@@ -161,8 +161,8 @@ namespace AccessControl.Tests
             Assert.Null(SDK.Connect());
             Device.Dispose();
             Task<System.Exception> Closing = Task.Run(delegate() { return SDK.Disconnect(); });
-            Assert.True(Closing.Wait(5000));
-            Assert.Null(Closing.Result);
+            Assert.Same(Closing, await Task.WhenAny(Closing, Task.Delay(5000)));
+            Assert.Null(await Closing);
         }
     }
 }
