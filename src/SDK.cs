@@ -414,7 +414,7 @@ namespace DALDENOR
                     switch (Command.GetValue("NAME"))
                     {
                         case "DOOR":
-                            Door.SetStatus((Command.GetValue("STATUS") == "OPEN" ? true : false));
+                            Door.SetStatus(Command.GetValue("STATUS") == "OPEN");
                             break;
                         case "CARD":
                             Reader.SetCard(new DALDENOR.Data.Card(Command.GetValue("VALUE")));
