@@ -139,15 +139,15 @@ namespace DALDENOR
             Command.Add(new Parameter("NAME", "DOOR"));
             Command.Add(new Parameter("OPERATION", "?"));
             Command.TimeOut = 3000;
-            Command.Received += delegate(object Sender1)
+            Command.Received += delegate(object Sender)
             {
-                if (((Command)Sender1).Result != null)
+                if (Command.Result != null)
                 {
                     // Replies other than "OPEN" or "COMMAND" keep the current Operation value but
                     // still continue the refresh chain.
-                    if (((Command)Sender1).Result == "OPEN")
+                    if (Command.Result == "OPEN")
                         Operation = DoorOperation.Open;
-                    else if (((Command)Sender1).Result == "COMMAND")
+                    else if (Command.Result == "COMMAND")
                         Operation = DoorOperation.Command;
                     if (OperationReceived != null)
                         OperationReceived(SDK);
@@ -270,15 +270,15 @@ namespace DALDENOR
             Command.Add(new Parameter("NAME", "DOOR"));
             Command.Add(new Parameter("STATUS", "?"));
             Command.TimeOut = 3000;
-            Command.Received += delegate(object Sender1)
+            Command.Received += delegate(object Sender)
             {
-                if (((Command)Sender1).Result != null)
+                if (Command.Result != null)
                 {
                     // The status changes only on a real transition, so repeated identical replies
                     // raise no events.
-                    if (((Command)Sender1).Result == "OPEN" && !IsOpen)
+                    if (Command.Result == "OPEN" && !IsOpen)
                         SetStatus(true);
-                    else if (((Command)Sender1).Result == "CLOSE" && IsOpen)
+                    else if (Command.Result == "CLOSE" && IsOpen)
                         SetStatus(false);
                 }
             };
