@@ -177,10 +177,7 @@ namespace DALDENOR
         {
             try
             {
-                // The buffer sized from the character count is replaced by GetBytes, which sizes
-                // it by UTF-8 byte count.
-                byte[] bytes = new byte[Data.Length];
-                bytes = Encoding.UTF8.GetBytes(Data);
+                byte[] bytes = Encoding.UTF8.GetBytes(Data);
                 return Convert.ToBase64String(bytes);
             }
             catch { }
