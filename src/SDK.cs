@@ -470,11 +470,11 @@ namespace DALDENOR
                 {
                     // The device is restarted through the external tool given by DevFile; nothing
                     // happens when that file does not exist.
-                    string str = @"USB\VID_16C0&PID_05E1&REV_0100";
+                    string HardwareId = @"USB\VID_16C0&PID_05E1&REV_0100";
                     ProcessStartInfo psi = new ProcessStartInfo();
                     psi.WindowStyle = ProcessWindowStyle.Hidden;
                     psi.FileName = DevFile;
-                    psi.Arguments = "restart " + str;
+                    psi.Arguments = "restart " + HardwareId;
                     // The tool runs on its own; only this program's handle to it is released.
                     using (Process.Start(psi))
                     {
