@@ -192,7 +192,7 @@ namespace DALDENOR
             Salons[1].Saved += new EventHandler1(PGCV1_Salon2Saved);
 
             Door = new Door(this);
-            Door.Refreshed += new EventHandler1(PGCV1_Door1Refreshed);
+            Door.Refreshed += new EventHandler1(PGCV1_DoorRefreshed);
             Door.Saved += new EventHandler1(PGCV1_DoorSaved);
 
             DateTime = new DateTime(this);
@@ -368,7 +368,7 @@ namespace DALDENOR
         {
             Door.Refresh();
         }
-        private void PGCV1_Door1Refreshed(object Sender)
+        private void PGCV1_DoorRefreshed(object Sender)
         {
             if (Refreshed != null)
                 Refreshed(this);
